@@ -82,6 +82,6 @@ namespace JuramentoDioses
         /// Removes only the patches made through this Harmony instance and leaves other mods'
         /// patches in place.
         /// </summary>
-        private void OnDestroy() => _harmony.UnpatchSelf();
+        private void OnDestroy() => _harmony.UnpatchAll(_harmony.Id);
     }
 }
