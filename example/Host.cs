@@ -159,12 +159,17 @@ namespace Example
                 Decir($"{Nombre(c)}: health {c.GetHealth():0.#}/{c.GetMaxHealth():0}{(c.IsDead() ? " dead" : "")}{(c.IsStaggering() ? " staggered" : "")}, " +
                       $"states [{Estados(c)}], pos {c.transform.position}, target {objetivo}");
             }
+            Decir("Effects: " + string.Join(", ", EngineLoop.FindObjects<Component>().Select(c => Raiz(c.transform).gameObject).Distinct()
+                .Where(g => g.name.EndsWith("(Clone)") && g.GetComponent<Character>() == null && g.GetComponent<OfferingBowl>() == null && g.GetComponent<Ship>() == null)
+                .Select(g => $"{g.name} {g.transform.position} x{g.transform.localScale.x:0.##}")));
             Decir($"Weather: {EnvMan.instance.GetCurrentEnvironment()}");
             if (j.m_standingOnShip != null) Decir($"Ship: speed {j.m_standingOnShip.GetSpeed():0.0} m/s");
             List<string> mensajes = MessageHud.instance.m_mensajes;
             Decir("Messages: " + string.Join(" | ", mensajes.Skip(_mensajesVistos).Select(m => Regex.Replace(m, "<[^>]+>", ""))));
             _mensajesVistos = mensajes.Count;
         }
+
+        private static Transform Raiz(Transform t) => t.parent == null ? t : Raiz(t.parent);
 
         /// <summary>What a player would see of the mod's UI: the active texts and images of the HUD and of open windows.</summary>
         private static void Pantalla()

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using HarmonyLib;
 using Jotunn.Managers;
 using Xunit;
 
@@ -17,6 +19,15 @@ namespace Tests
             Assert.Equal(10, CommandManager.Instance.CustomCommands.Count);
             Assert.Contains("cargado correctamente", Mundo.UltimoLog);
             Assert.Contains("Gods' Oath v1.2.0", Mundo.Correr("juramento_info"));
+
+            // Every patch class of the mod is applied, under the plug-in's Harmony ID.
+            var aplicadas = Harmony.GetAllPatchedMethods().Select(Harmony.GetPatchInfo)
+                .SelectMany(i => i.Prefixes.Concat(i.Postfixes).Concat(i.Transpilers).Concat(i.Finalizers))
+                .Where(p => p.owner == "juramentodioses.valheim").Select(p => p.PatchMethod.DeclaringType).ToHashSet();
+            var clases = typeof(JuramentoDioses.Clases.Ofrenda).Assembly.GetTypes()
+                .Where(t => t.GetCustomAttributes(typeof(HarmonyPatch), false).Length > 0).ToList();
+            Assert.NotEmpty(clases);
+            Assert.All(clases, c => Assert.Contains(c, aplicadas));
         }
     }
 }

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using JuramentoDioses.Configuracion;
 
 namespace JuramentoDioses.Clases
 {
@@ -39,7 +41,7 @@ namespace JuramentoDioses.Clases
                 string dioses = string.Join(", ", CatalogoClases.Todas
                     .Where(d => permitidas[d.Clase].Count == 0 || permitidas[d.Clase].Contains(grupo.Key))
                     .Select(d => d.Dios));
-                informe.Append("\n\n").Append($"{ArmasClase.NombreTipo(grupo.Key)} ({grupo.Key}): ")
+                informe.Append("\n\n").Append($"{ArmasClase.NombreTipo(grupo.Key)} ({NombrePropio(grupo.Key)}): ")
                     .Append(dioses.Length > 0 ? dioses : Idioma.T("ningún dios", "no god"));
 
                 List<ItemDrop> lista = grupo.OrderBy(drop => drop.name).ToList();
@@ -54,6 +56,16 @@ namespace JuramentoDioses.Clases
                 }
             }
             return informe.ToString();
+        }
+
+        /// <summary>El tipo como se escribe en los ajustes Armas*: el nombre del juego, o el texto de otro mod que da ese identificador.</summary>
+        private static string NombrePropio(Skills.SkillType tipo)
+        {
+            if (Enum.IsDefined(typeof(Skills.SkillType), tipo)) return tipo.ToString();
+            string[] listas = { ConfigJuramento.ArmasThor.Value, ConfigJuramento.ArmasSkadi.Value, ConfigJuramento.ArmasFreyja.Value,
+                ConfigJuramento.ArmasSurtr.Value, ConfigJuramento.ArmasOdin.Value, ConfigJuramento.ArmasLoki.Value, ConfigJuramento.ArmasNjord.Value };
+            return listas.SelectMany(l => (l ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                .FirstOrDefault(t => (Skills.SkillType)Math.Abs(t.Trim().GetStableHashCode()) == tipo) ?? tipo.ToString();
         }
     }
 }
