@@ -144,9 +144,9 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (Transform hijo in go.transform.m_hijos.ToList()) DestruirYa(hijo.gameObject);
-                foreach (Component c in go.m_componentes.ToList()) DestruirYa(c);
+                foreach (Component c in go.m_componentes.Where(c => !(c is Transform)).ToList()) DestruirYa(c);
                 go.transform.m_padre?.m_hijos.Remove(go.transform);
-                go.m_destruido = true;
+                go.transform.m_destruido = go.m_destruido = true;
                 return;
             }
             if (obj is Component comp)
