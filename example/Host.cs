@@ -86,7 +86,7 @@ namespace Example
                     case "language": Localization.instance.SetLanguage(p[1]); break;
                     case "status": Estado(); break;
                     case "screen": Pantalla(); break;
-                    case "click": Pulsar(string.Join(" ", p.Skip(1))); break;
+                    case "click": Pulsar(string.Join(" ", p.Skip(1))); EngineLoop.Step(); break;
                     default: Console.instance.Escribir(line.Trim()); break;
                 }
             }
