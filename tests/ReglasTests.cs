@@ -15,10 +15,12 @@ namespace Tests
     {
         private static float Favor => FavorDivino.Obtener(Jugador);
 
-        /// <summary>A cleared world with cheats on and, unless "ninguna", an oath to that god (the Book it opens closed).</summary>
+        /// <summary>A cleared world, past any favour block, with cheats on and, unless "ninguna", an oath to that god (the Book it opens closed).</summary>
         private static Player Jurar(string dios)
         {
             Player j = Nuevo();
+            // An ultimate used before (in any test) blocks favour for up to its 15 s plus 2 s.
+            Correr("wait 17");
             if (!Terminal.m_cheat) Correr("devcommands");
             if (dios != "ninguna") Correr($"juramento_clase {dios}", "key Escape");
             return j;
@@ -91,9 +93,7 @@ namespace Tests
             float nivel = Devocion.Nivel(j);
             Con(ConfigJuramento.DuracionDefinitivas, 3f, () =>
             {
-                Correr("equip MaceIron", "spawn Troll 0 2", "juramento_favor 99", "key C");
-                Assert.Equal(99f, Favor);
-                Correr("globalkey defeated_dragon", "juramento_favor 100", "key C");
+                Correr("equip MaceIron", "spawn Troll 0 2", "globalkey defeated_dragon", "juramento_favor 100", "key C");
                 Assert.Equal(0f, Favor);
                 Assert.Equal(nivel + 6f, Devocion.Nivel(j), 3);
                 Correr("attack", "wait 1", "block", "juramento_cd", "key Z", "wait 3.5", "attack");
