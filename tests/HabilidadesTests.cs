@@ -65,7 +65,7 @@ namespace Tests
             Mundo.Correr("equip MaceIron");
             Assert.Contains("Not enough stamina", Pulsar("Z"));
 
-            Jurar("freyja", "equip SwordIron");
+            j = Jurar("freyja", "equip SwordIron");
             Assert.Matches(@"Freyja requires you to wield: .* \+ shield", Pulsar("Z"));
             Assert.Equal(100f, j.GetStamina());
         }

@@ -3,7 +3,6 @@
 using System.IO;
 using System.Linq;
 using Example;
-using JuramentoDioses.Clases;
 using JuramentoDioses.Habilidades;
 using UnityEngine;
 using Xunit;
@@ -29,28 +28,24 @@ namespace Tests
             return host;
         }
 
-        /// <summary>A cleared world: no creatures, allies or ship; the player whole, unsworn, at the origin facing +z.</summary>
+        /// <summary>
+        /// A cleared world: no creatures, allies or ship, whatever was running has run out, and a new
+        /// player (unsworn, whole, no items or skills) at the origin facing +z.
+        /// </summary>
         public static Player Nuevo()
         {
             _ = Host;
-            foreach (Character c in Character.GetAllCharacters().ToList().Where(c => c != null && c != Jugador)) Object.DestroyImmediate(c.gameObject);
             Correr("ship off", "pvp off", "language English");
-            Player j = Jugador;
-            GestorClases.Asignar(j, ClaseDios.Ninguna);
-            j.m_customData.Clear();
-            j.GetSEMan().RemoveAllStatusEffects();
-            j.GetInventory().RemoveAll();
-            j.UnequipAllItems();
-            j.SetHealth(j.GetMaxHealth());
-            j.AddStamina(1000f);
-            j.transform.position = Vector3.zero;
-            j.SetLookDir(Vector3.forward);
+            if (JuramentoDioses.UI.LibroDioses.Abierto) JuramentoDioses.UI.LibroDioses.Cerrar();
+            foreach (Character c in Character.GetAllCharacters().ToList().Where(c => c != null)) Object.DestroyImmediate(c.gameObject);
             ZoneSystem.instance.ResetGlobalKeys();
             GestorHabilidades.ReiniciarCooldowns();
             GestorHabilidades.IgnorarDesbloqueos = false;
             JuramentoDioses.Configuracion.ConfigJuramento.IdiomaMod.Value = "Auto";
-            if (JuramentoDioses.UI.LibroDioses.Abierto) JuramentoDioses.UI.LibroDioses.Cerrar();
-            Correr("wait 2");
+            Correr("wait 20");
+            Player j = Game.instance.SpawnPlayer(Vector3.zero);
+            j.m_name = "Viking";
+            Correr("wait 0.1");
             return j;
         }
 
