@@ -14,13 +14,7 @@ namespace Tests
     public class HabilidadesDiosesTests
     {
         /// <summary>A fresh world where the player has sworn to the god, holds the weapon and has every slot unlocked.</summary>
-        private static Player Jurar(string dios, string arma)
-        {
-            Player j = Mundo.Nuevo();
-            if (Mundo.Correr("juramento_cd").Contains("devcommands")) Mundo.Correr("devcommands");
-            Mundo.Correr($"juramento_clase {dios}", "key Escape", $"equip {arma}", "juramento_desbloquear");
-            return j;
-        }
+        private static Player Jurar(string dios, string arma) => Mundo.Jurar(dios, $"equip {arma}", "juramento_desbloquear");
 
         private static Character Aparecer(string criatura, float x, float z)
         {

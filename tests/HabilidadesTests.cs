@@ -13,10 +13,7 @@ namespace Tests
         /// <summary>A cleared world, the oath to that god sworn from the console (the Book closed), then the lines.</summary>
         private static Player Jurar(string dios, params string[] lineas)
         {
-            Player j = Mundo.Nuevo();
-            Terminal.m_cheat = true;
-            Mundo.Correr($"juramento_clase {dios}", "key Escape");
-            Mundo.Correr(lineas);
+            Player j = Mundo.Jurar(dios, lineas);
             Mundo.Correr("status");
             return j;
         }

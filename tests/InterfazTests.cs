@@ -10,13 +10,6 @@ namespace Tests
 {
     public class InterfazTests
     {
-        private static void Jurar(string dios)
-        {
-            Nuevo();
-            if (!Terminal.m_cheat) Correr("devcommands");
-            Correr($"juramento_clase {dios}", "key Escape");
-        }
-
         private static int Veces(string texto, string parte) => texto.Split(parte).Length - 1;
 
         // ---- Job 26: the abilities HUD ----

@@ -49,6 +49,16 @@ namespace Tests
             return j;
         }
 
+        /// <summary>A cleared world with cheats on and, unless "ninguna", the oath to that god sworn from the console (the Book it opens closed); then the lines.</summary>
+        public static Player Jurar(string dios, params string[] lineas)
+        {
+            Player j = Nuevo();
+            if (!Terminal.m_cheat) Correr("devcommands");
+            if (dios != "ninguna") Correr($"juramento_clase {dios}", "key Escape");
+            Correr(lineas);
+            return j;
+        }
+
         /// <summary>Runs the lines as typed into the example and returns what it printed.</summary>
         public static string Correr(params string[] lineas) => Capturar(() =>
         {

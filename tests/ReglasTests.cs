@@ -15,17 +15,6 @@ namespace Tests
     {
         private static float Favor => FavorDivino.Obtener(Jugador);
 
-        /// <summary>A cleared world, past any favour block, with cheats on and, unless "ninguna", an oath to that god (the Book it opens closed).</summary>
-        private static Player Jurar(string dios)
-        {
-            Player j = Nuevo();
-            // An ultimate used before (in any test) blocks favour for up to its 15 s plus 2 s.
-            Correr("wait 17");
-            if (!Terminal.m_cheat) Correr("devcommands");
-            if (dios != "ninguna") Correr($"juramento_clase {dios}", "key Escape");
-            return j;
-        }
-
         /// <summary>Runs the action with the config entry set to the value, then puts it back.</summary>
         private static void Con<T>(ConfigEntry<T> entrada, T valor, System.Action accion)
         {
