@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float deltaTime => fixedDeltaTime;
         public static float fixedDeltaTime => 0.02f;
         public static float realtimeSinceStartup => time;
-        public static int frameCount { get; internal set; }
     }
 
     /// <summary>The keyboard: the host presses a key, and it reads as down for the next frame.</summary>
@@ -44,7 +43,6 @@ namespace UnityEngine
 
         public static void Step()
         {
-            Time.frameCount++;
             Time.time += Time.fixedDeltaTime;
             var vivos = _componentes.Where(Vivo).ToList();
             foreach (Component c in vivos) if (c is MonoBehaviour mb && !_iniciados.Contains(c) && Vivo(c)) Iniciar(mb);

@@ -142,8 +142,6 @@ namespace UnityEngine
             foreach (Transform hijo in go.transform.m_hijos.ToList()) Recoger(hijo.gameObject, inactivos, lista);
         }
 
-        internal override Object Copiar() => CopiarJerarquia();
-
         /// <summary>
         /// Copies this object, its components and its children. References between objects of the
         /// copied hierarchy are pointed at their copies, as the engine does.
@@ -164,7 +162,7 @@ namespace UnityEngine
             copia.m_componentes = new List<Component>();
             foreach (Component c in m_componentes.Where(c => !c.m_destruido))
             {
-                var cc = (Component)c.CopiarComponente();
+                var cc = (Component)c.Copiar();
                 cc.gameObject = copia;
                 copia.m_componentes.Add(cc);
                 mapa[c] = cc;
@@ -202,8 +200,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject?.name; set => gameObject.name = value; }
-
-        internal virtual Object CopiarComponente() => base.Copiar();
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type tipo) => gameObject.GetComponent(tipo);

@@ -340,7 +340,6 @@ public class Humanoid : Character
 
     public Inventory GetInventory() => m_inventory;
     public ItemDrop.ItemData GetAmmoItem() => m_ammoItem;
-    public ItemDrop.ItemData GetRightItem() => m_rightItem;
     public ItemDrop.ItemData GetLeftItem() => m_leftItem;
 
     /// <summary>The weapon in hand, or the fists when the hands hold no weapon.</summary>
@@ -364,14 +363,7 @@ public class Humanoid : Character
                 m_rightItem = item; m_leftItem = null; break;
             default: m_rightItem = item; break;
         }
-        item.m_equipped = true;
         return true;
-    }
-
-    public void UnequipAllItems()
-    {
-        foreach (var item in new[] { m_rightItem, m_leftItem, m_ammoItem }) if (item != null) item.m_equipped = false;
-        m_rightItem = m_leftItem = m_ammoItem = null;
     }
 
     public float GetBlockPower()
@@ -444,7 +436,6 @@ public class Player : Humanoid
     public float GetStamina() => _estamina;
     public bool HaveStamina(float amount = 0f) => _estamina >= amount;
     public void UseStamina(float v) => _estamina = Mathf.Max(0f, _estamina - v);
-    public void AddStamina(float v) => _estamina = Mathf.Min(m_maxStamina, _estamina + v);
 
     public void RaiseSkill(Skills.SkillType skill, float value = 1f) => _skills.RaiseSkill(skill, value);
     public float GetSkillFactor(Skills.SkillType skill) => _skills.GetSkillFactor(skill);

@@ -52,7 +52,7 @@ public static class GameData
         foreach (var (prefab, en, es) in new[] { ("Flint", "Flint", "Sílex"), ("Feathers", "Feathers", "Plumas"), ("Dandelion", "Dandelion", "Diente de león"),
             ("Resin", "Resin", "Resina"), ("GreydwarfEye", "Greydwarf eye", "Ojo de enano gris"), ("Mushroom", "Mushroom", "Seta"),
             ("Blueberries", "Blueberries", "Arándanos"), ("TrophyDeer", "Deer trophy", "Trofeo de ciervo"), ("Wood", "Wood", "Madera") })
-            Item(prefab, en, es, ItemDrop.ItemData.ItemType.Material).m_shared.m_maxStackSize = 50;
+            Item(prefab, en, es, ItemDrop.ItemData.ItemType.Material);
         return _items;
     }
 
@@ -123,12 +123,17 @@ public static class GameData
             ("msg_offerdone", "The offering was accepted", "La ofrenda ha sido aceptada"), ("msg_youdied", "You died", "Has muerto"),
         })
         {
-            Localization.AddWord("English", clave, en);
-            Localization.AddWord("Spanish", clave, es);
+            Palabra(clave, en, es);
         }
     }
 
     /// <summary>A prefab is made under the inactive root first, so its components never wake.</summary>
+    private static void Palabra(string clave, string en, string es)
+    {
+        Localization.AddWord("English", clave, en);
+        Localization.AddWord("Spanish", clave, es);
+    }
+
     private static GameObject Prefab(string nombre, params System.Type[] componentes) => Prefab(nombre, Raiz.transform, componentes, lista: true);
 
     private static GameObject Prefab(string nombre, Transform padre, System.Type[] componentes, bool lista = false)
@@ -149,8 +154,7 @@ public static class GameData
         datos.m_shared.m_name = "$item_" + prefab.ToLowerInvariant();
         datos.m_shared.m_itemType = tipo;
         datos.m_shared.m_icons = new[] { new Sprite { name = prefab } };
-        Localization.AddWord("English", "item_" + prefab.ToLowerInvariant(), en);
-        Localization.AddWord("Spanish", "item_" + prefab.ToLowerInvariant(), es);
+        Palabra("item_" + prefab.ToLowerInvariant(), en, es);
         return datos;
     }
 
@@ -172,7 +176,6 @@ public static class GameData
         ItemDrop.ItemData.SharedData s = Item(prefab, en, es, ItemDrop.ItemData.ItemType.Ammo).m_shared;
         s.m_ammoType = tipoMunicion;
         s.m_skillType = Skills.SkillType.Bows;
-        s.m_maxStackSize = 100;
         s.m_damages = new HitData.DamageTypes { m_pierce = pierce };
         s.m_attack.m_attackProjectile = ProyectilPendiente(proyectil);
     }
@@ -215,8 +218,7 @@ public static class GameData
         c.m_radius = radio;
         c.m_height = alto;
         c.m_visual = visual;
-        Localization.AddWord("English", "enemy_" + nombre.ToLowerInvariant(), en);
-        Localization.AddWord("Spanish", "enemy_" + nombre.ToLowerInvariant(), es);
+        Palabra("enemy_" + nombre.ToLowerInvariant(), en, es);
     }
 
     private static void Altar(string nombre, string texto, string jefe, string item)

@@ -84,16 +84,10 @@ public class Terminal : MonoBehaviour
     private static readonly Dictionary<string, (string ayuda, Action<string[]> accion, bool trampa)> s_commands =
         new Dictionary<string, (string, Action<string[]>, bool)>(StringComparer.OrdinalIgnoreCase);
     public static bool m_cheat;
-    public readonly List<string> m_chatBuffer = new List<string>();
 
     public static void AddCommand(string name, string help, Action<string[]> action, bool isCheat) => s_commands[name] = (help, action, isCheat);
-    public static IEnumerable<string> CommandNames => s_commands.Keys;
 
-    public void Print(string text)
-    {
-        m_chatBuffer.Add(text);
-        System.Console.Out.WriteLine(text);
-    }
+    public void Print(string text) => System.Console.Out.WriteLine(text);
 
     /// <summary>Runs a typed line: the command by name with its arguments; cheats only after devcommands.</summary>
     public void TryRunCommand(string text)

@@ -27,7 +27,6 @@ public class ItemDrop : MonoBehaviour
             public HitData.DamageTypes m_damages;
             public float m_blockPower;
             public string m_ammoType = "";
-            public int m_maxStackSize = 1;
             public Attack m_attack = new Attack();
             public Attack m_secondaryAttack = new Attack();
             public Sprite[] m_icons = new Sprite[0];
@@ -35,7 +34,6 @@ public class ItemDrop : MonoBehaviour
 
         public SharedData m_shared = new SharedData();
         public int m_stack = 1;
-        public bool m_equipped;
         public GameObject m_dropPrefab;
 
         public HitData.DamageTypes GetDamage() => m_shared.m_damages;

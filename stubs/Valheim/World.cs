@@ -26,7 +26,6 @@ public class ZoneSystem : MonoBehaviour
     public bool GetGlobalKey(string name) => m_globalKeys.Contains(name.ToLowerInvariant());
     public void SetGlobalKey(string name) => m_globalKeys.Add(name.ToLowerInvariant());
     public void ResetGlobalKeys() => m_globalKeys.Clear();
-    public IEnumerable<string> GetGlobalKeys() => m_globalKeys;
 }
 
 public class EnvMan : MonoBehaviour
