@@ -70,7 +70,7 @@ namespace JuramentoDioses.Clases
             return lista;
         }
 
-        static string ListaConfig(ClaseDios clase)
+        internal static string ListaConfig(ClaseDios clase)
         {
             switch (clase)
             {

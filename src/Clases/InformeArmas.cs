@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using JuramentoDioses.Configuracion;
 
 namespace JuramentoDioses.Clases
 {
@@ -62,9 +61,7 @@ namespace JuramentoDioses.Clases
         private static string NombrePropio(Skills.SkillType tipo)
         {
             if (Enum.IsDefined(typeof(Skills.SkillType), tipo)) return tipo.ToString();
-            string[] listas = { ConfigJuramento.ArmasThor.Value, ConfigJuramento.ArmasSkadi.Value, ConfigJuramento.ArmasFreyja.Value,
-                ConfigJuramento.ArmasSurtr.Value, ConfigJuramento.ArmasOdin.Value, ConfigJuramento.ArmasLoki.Value, ConfigJuramento.ArmasNjord.Value };
-            return listas.SelectMany(l => (l ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries))
+            return CatalogoClases.Todas.SelectMany(d => (ArmasClase.ListaConfig(d.Clase) ?? "").Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 .FirstOrDefault(t => (Skills.SkillType)Math.Abs(t.Trim().GetStableHashCode()) == tipo) ?? tipo.ToString();
         }
     }
