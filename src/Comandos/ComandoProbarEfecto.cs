@@ -24,8 +24,9 @@ namespace JuramentoDioses.Comandos
 
             float distancia = 4f, escala = 1f;
             // Invariant culture makes "1.5" parse with a decimal point whatever the game's locale.
-            if (args.Length > 1) float.TryParse(args[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out distancia);
-            if (args.Length > 2) float.TryParse(args[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out escala);
+            // A value that doesn't parse keeps its default.
+            if (args.Length > 1 && float.TryParse(args[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float d)) distancia = d;
+            if (args.Length > 2 && float.TryParse(args[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float e)) escala = e;
 
             // The prefab is checked before anything is spawned, so an unknown name only prints a
             // message.
@@ -172,9 +173,9 @@ namespace JuramentoDioses.Comandos
                 default:              Consola.Escribir($"Estado desconocido: {args[0]}"); return;
             }
 
-            // The default radius is 10 m when no second argument is given.
+            // The default radius is 10 m when no second argument is given or it doesn't parse.
             float radio = 10f;
-            if (args.Length > 1) float.TryParse(args[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out radio);
+            if (args.Length > 1 && float.TryParse(args[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float r)) radio = r;
 
             // The targets are copied into a list once, so the same set gets the state and is
             // counted in the message.

@@ -109,9 +109,9 @@ namespace JuramentoDioses.Efectos
             pkg.Write(posiciones.Count);
             foreach (Vector3 p in posiciones) pkg.Write(p);
 
-            // Sin red enrutada, se atiende directamente en esta sesión.
+            // Sin red enrutada, se atiende directamente en esta sesión, leyendo desde el principio.
             if (ZRoutedRpc.instance != null) ZRoutedRpc.instance.InvokeRoutedRPC(0L, NombreRpcCopias, pkg);
-            else RPC_Copias(0L, pkg);
+            else { pkg.SetPos(0); RPC_Copias(0L, pkg); }
         }
 
         private static void RPC_Copias(long remitente, ZPackage pkg)

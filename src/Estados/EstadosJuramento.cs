@@ -90,11 +90,12 @@ namespace JuramentoDioses.Estados
             // Dead targets are skipped, so a kill in the same hit doesn't start a visual.
             if (objetivo == null || estado == null || objetivo.IsDead()) return;
             float duracion = Duracion(estado);
-            // Setup in SE_JD_Base recomputes m_ttl through Duracion, so here this only matches
-            // what the effect will use.
+            // Setup in SE_JD_Base recomputes m_ttl through Duracion and shortens control states
+            // on bosses, so the visual takes the running effect's m_ttl.
             estado.m_ttl = duracion;
             objetivo.GetSEMan().AddStatusEffect(estado.NameHash(), true);
-            EfectoVisual(objetivo, estado, duracion);
+            StatusEffect activo = objetivo.GetSEMan().GetStatusEffect(estado.NameHash());
+            EfectoVisual(objetivo, estado, activo != null ? activo.m_ttl : duracion);
         }
 
         /// <summary>Aplica un estado a un jugador (a sí mismo o a un aliado), con duración propia.</summary>

@@ -113,6 +113,7 @@ public class ZPackage
     }
 
     public byte[] GetArray() => _datos.ToArray();
+    public void SetPos(int pos) => _datos.Position = pos;
 
     public void Write(string v) => _escritor.Write(v);
     public void Write(int v) => _escritor.Write(v);
