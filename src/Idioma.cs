@@ -14,7 +14,7 @@ namespace JuramentoDioses
         /// Starting at -10 makes the first read always refresh, because the elapsed time already
         /// exceeds 1 second at startup.
         /// </summary>
-        private static float _comprobado = -10f;
+        private static float _ultimaComprobacion = -10f;
 
         /// <summary>
         /// True si el idioma efectivo es español.
@@ -38,9 +38,9 @@ namespace JuramentoDioses
 
                     // Localization.instance se consulta varias veces por cuadro (tooltip, textos, iconos):
                     // su idioma solo se relee una vez por segundo de tiempo real.
-                    if (Time.realtimeSinceStartup - _comprobado > 1f)
+                    if (Time.realtimeSinceStartup - _ultimaComprobacion > 1f)
                     {
-                        _comprobado = Time.realtimeSinceStartup;
+                        _ultimaComprobacion = Time.realtimeSinceStartup;
                         _idiomaJuego = Localization.instance != null ? Localization.instance.GetSelectedLanguage() : null;
                     }
 

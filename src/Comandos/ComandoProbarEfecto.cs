@@ -145,10 +145,10 @@ namespace JuramentoDioses.Comandos
 
         public override void Run(string[] args)
         {
-            // The assignment flips the static flag and stores the new value in g, so the message
+            // The assignment flips the static flag and stores the new value in activo, so the message
             // reflects the state after the toggle.
-            var g = JuramentoDioses.Habilidades.GestorHabilidades.IgnorarDesbloqueos = !JuramentoDioses.Habilidades.GestorHabilidades.IgnorarDesbloqueos;
-            Consola.Escribir(g ? "Todas las habilidades desbloqueadas (truco activo)." : "Desbloqueos normales por jefe.");
+            var activo = JuramentoDioses.Habilidades.GestorHabilidades.IgnorarDesbloqueos = !JuramentoDioses.Habilidades.GestorHabilidades.IgnorarDesbloqueos;
+            Consola.Escribir(activo ? "Todas las habilidades desbloqueadas (truco activo)." : "Desbloqueos normales por jefe.");
         }
     }
 

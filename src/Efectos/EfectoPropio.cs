@@ -16,7 +16,7 @@ namespace JuramentoDioses.Efectos
 
         private const float Desvanecer = 0.6f;
 
-        private ComportamientoEfecto _c;
+        private ComportamientoEfecto _comportamiento;
         private float _velocidad;
         private float _vida;
         private float _inicio;
@@ -28,14 +28,14 @@ namespace JuramentoDioses.Efectos
 
         public void Iniciar(ComportamientoEfecto comportamiento, float vida)
         {
-            // Lightning hands the whole effect to RayoProcedural and returns before _c is set.
+            // Lightning hands the whole effect to RayoProcedural and returns before _comportamiento is set.
             // Update then only pushes the ambient colour and does no movement or fading.
             if (comportamiento.Rayo)
             {
                 gameObject.AddComponent<RayoProcedural>();
                 return;
             }
-            _c = comportamiento;
+            _comportamiento = comportamiento;
             // Velocidad is evaluated once, so a random range gives each instance a fixed speed.
             _velocidad = comportamiento.Velocidad != null ? comportamiento.Velocidad() : 0f;
             _vida = vida;
@@ -50,21 +50,21 @@ namespace JuramentoDioses.Efectos
         {
             // Pasa cada cuadro la luz de ambiente real a los sombreadores de los efectos.
             Shader.SetGlobalColor(Ambiente, RenderSettings.ambientSkyColor);
-            if (_c == null) return;
+            if (_comportamiento == null) return;
             if (_velocidad > 0f)
             {
                 Vector3 nuevo = transform.position + transform.forward * (_velocidad * Time.deltaTime);
                 // Ground-hugging eases the height toward the ground at rate 10 per second; at 60
                 // fps, each frame closes about a sixth of the gap. SobreSuelo can only raise the
                 // effect, never lower it.
-                if (_c.PegadoAlSuelo)
+                if (_comportamiento.PegadoAlSuelo)
                     nuevo.y = Mathf.Lerp(nuevo.y, Combate.AlturaSuelo(nuevo, nuevo.y), 10f * Time.deltaTime);
-                else if (_c.SobreSuelo > 0f)
-                    nuevo.y = Mathf.Max(nuevo.y, Combate.AlturaSuelo(nuevo, nuevo.y + 1.5f) + _c.SobreSuelo);
+                else if (_comportamiento.SobreSuelo > 0f)
+                    nuevo.y = Mathf.Max(nuevo.y, Combate.AlturaSuelo(nuevo, nuevo.y + 1.5f) + _comportamiento.SobreSuelo);
                 transform.position = nuevo;
             }
-            if (_giro != null && !Mathf.Approximately(_c.Giro, 0f))
-                _giro.Rotate(0f, 0f, _c.Giro * Time.deltaTime, Space.Self);
+            if (_giro != null && !Mathf.Approximately(_comportamiento.Giro, 0f))
+                _giro.Rotate(0f, 0f, _comportamiento.Giro * Time.deltaTime, Space.Self);
 
             float vivido = Time.time - _inicio;
             float quedan = _vida - vivido;
@@ -93,7 +93,7 @@ namespace JuramentoDioses.Efectos
                         var em = ps.emission; em.enabled = false;
                     }
                 }
-                if (_c.Aplastar)
+                if (_comportamiento.Aplastar)
                 {
                     // Se encoge en vertical hasta desaparecer.
                     float k = Mathf.Clamp01(quedan / Desvanecer);

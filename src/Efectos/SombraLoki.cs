@@ -143,7 +143,7 @@ namespace JuramentoDioses.Efectos
             GameObject clon = Object.Instantiate(visual, contenedor.transform);
             foreach (MonoBehaviour componente in clon.GetComponentsInChildren<MonoBehaviour>(true))
                 Object.DestroyImmediate(componente);
-            foreach (Collider coleccion in clon.GetComponentsInChildren<Collider>(true)) Object.DestroyImmediate(coleccion);
+            foreach (Collider colisionador in clon.GetComponentsInChildren<Collider>(true)) Object.DestroyImmediate(colisionador);
             foreach (Rigidbody cuerpo in clon.GetComponentsInChildren<Rigidbody>(true)) Object.DestroyImmediate(cuerpo);
 
             // Se orienta en dirección opuesta a Loki y anima a una velocidad distinta de la suya.

@@ -391,16 +391,16 @@ namespace JuramentoDioses.Estados
 
         public static bool EstaOculto(Player jugador)
         {
-            ZNetView zdo = jugador != null ? jugador.GetComponent<ZNetView>() : null;
-            return zdo != null && zdo.IsValid() && zdo.GetZDO().GetBool(ClaveZdo);
+            ZNetView nview = jugador != null ? jugador.GetComponent<ZNetView>() : null;
+            return nview != null && nview.IsValid() && nview.GetZDO().GetBool(ClaveZdo);
         }
 
         private void Marcar(bool valor)
         {
-            ZNetView zdo = m_character != null ? m_character.GetComponent<ZNetView>() : null;
+            ZNetView nview = m_character != null ? m_character.GetComponent<ZNetView>() : null;
             // Only the ZDO owner writes; other peers see the synchronized value.
-            if (zdo != null && zdo.IsValid() && zdo.IsOwner())
-                zdo.GetZDO().Set(ClaveZdo, valor);
+            if (nview != null && nview.IsValid() && nview.IsOwner())
+                nview.GetZDO().Set(ClaveZdo, valor);
         }
 
         public override void Setup(Character character)

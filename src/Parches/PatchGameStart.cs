@@ -60,9 +60,9 @@ namespace JuramentoDioses.Parches
 
             // Combate.Golpe and GolpeRayo set ContextoHabilidad.Activo while they deal damage, so
             // their hits earn the skill rate.
-            bool habilidad = ContextoHabilidad.Activo || heladora;
-            float ganado = habilidad ? ConfigJuramento.FavorPorGolpeHabilidad.Value : ConfigJuramento.FavorPorGolpe.Value;
-            if (ganado > 0f) FavorDivino.SumarPorGolpe(jugador, __instance, habilidad, ganado);
+            bool deHabilidad = ContextoHabilidad.Activo || heladora;
+            float ganado = deHabilidad ? ConfigJuramento.FavorPorGolpeHabilidad.Value : ConfigJuramento.FavorPorGolpe.Value;
+            if (ganado > 0f) FavorDivino.SumarPorGolpe(jugador, __instance, deHabilidad, ganado);
 
             // Si el golpe mata.
             if (!__instance.IsDead() && hit.GetTotalDamage() >= __instance.GetHealth())

@@ -158,9 +158,9 @@ namespace JuramentoDioses.Parches
         private static void Prefix(BaseAI __instance, out bool __state)
         {
             __state = PatchSigiloOculto.JefeMirando;
-            Character miro = _personaje(__instance);
+            Character observador = _personaje(__instance);
             // An AI with no character counts as not a boss.
-            PatchSigiloOculto.JefeMirando = miro != null && miro.IsBoss();
+            PatchSigiloOculto.JefeMirando = observador != null && observador.IsBoss();
         }
 
         private static void Postfix(bool __state)

@@ -399,7 +399,7 @@ namespace JuramentoDioses.UI
             bool desbloqueada = GestorHabilidades.EstaDesbloqueada(habilidad.Ranura);
             string tecla = GestorHabilidades.NombreTecla(habilidad.Ranura);
             // Any non-ultimate slot other than Primera is labelled as ability 2.
-            string clase = habilidad.EsDefinitiva ? Idioma.T("Definitiva", "Ultimate") : Idioma.T("Habilidad ", "Ability ") + (habilidad.Ranura == RanuraHabilidad.Primera ? "1" : "2");
+            string tipo = habilidad.EsDefinitiva ? Idioma.T("Definitiva", "Ultimate") : Idioma.T("Habilidad ", "Ability ") + (habilidad.Ranura == RanuraHabilidad.Primera ? "1" : "2");
 
             Image icono = Imagen(_contenido, habilidad.Icono, new Vector2(40f, y - 38f), 68f);
             if (!desbloqueada)
@@ -416,7 +416,7 @@ namespace JuramentoDioses.UI
                 : $"<color=#e08f8f>{Idioma.T("Se desbloquea al derrotar a ", "Unlocked by defeating ")}{GestorHabilidades.NombreJefe(GestorHabilidades.ClaveDesbloqueo(habilidad.Ranura))}</color>";
 
             Text texto = Texto(_contenido,
-                $"<color=#ffa03c><b>{habilidad.Nombre}</b></color>  <size=15><color=#c8c8c8>[{tecla}] · {clase} · {coste} · </color>{estado}</size>\n"
+                $"<color=#ffa03c><b>{habilidad.Nombre}</b></color>  <size=15><color=#c8c8c8>[{tecla}] · {tipo} · {coste} · </color>{estado}</size>\n"
                 + habilidad.Descripcion,
                 new Vector2(84f, y - 8f), new Vector2(ancho - 100f, 90f), 18, Color.white, TextAnchor.UpperLeft, true);
             // The card text is at least 60 px tall, plus 8 px of padding, so the lowest value

@@ -132,8 +132,8 @@ namespace JuramentoDioses.Habilidades.Odin
                 {
                     continue;
                 }
-                float v = DistanciaHorizontal(objetivo.transform.position, centro);
-                if (v <= radio)
+                float dist = DistanciaHorizontal(objetivo.transform.position, centro);
+                if (dist <= radio)
                 {
                     jaula.Presos.Add(id);
                 }

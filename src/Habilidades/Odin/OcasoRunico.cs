@@ -102,15 +102,15 @@ namespace JuramentoDioses.Habilidades.Odin
             JaulaRunica.Abrir(centro, radio, fin - Time.time);
 
             // Las oleadas: el círculo late y castiga a quien todavía esté dentro.
-            int numero = 0;
+            int oleada = 0;
             float siguientePared = 0f;
             // No wave starts within the last half interval. With an interval of 1 s and an end at
             // 10 s, the last wave starts before 9.5 s.
             while (Time.time < fin - intervalo * 0.5f && jugador != null)
             {
                 // The first wave and then every fourth one (0, 4, 8…) is a big one.
-                bool grande = numero % 4 == 0;
-                numero++;
+                bool grande = oleada % 4 == 0;
+                oleada++;
                 // The outer ring is redrawn at most once per second whatever the interval, which
                 // caps how many effects a short interval produces.
                 if (Time.time >= siguientePared)

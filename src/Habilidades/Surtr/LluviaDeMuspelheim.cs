@@ -72,11 +72,11 @@ namespace JuramentoDioses.Habilidades.Surtr
                     // Stays within 80 % of the radius, so a 10 m radius gives points up to 8 m
                     // away.
                     var offset = Random.insideUnitCircle * radio * 0.8f;
-                    var lejos = centro + new Vector3(offset.x, 0f, offset.y);
+                    var puntoDecorativo = centro + new Vector3(offset.x, 0f, offset.y);
                     // Snaps the point to the ground so the meteor aims at the terrain, not at the
                     // player's height.
-                    lejos.y = Combate.AlturaSuelo(lejos, centro.y);
-                    Meteoro(jugador, lejos, 0f);
+                    puntoDecorativo.y = Combate.AlturaSuelo(puntoDecorativo, centro.y);
+                    Meteoro(jugador, puntoDecorativo, 0f);
                 }
 
                 // In Unity a zero interval still waits one frame, so the loop would drop meteors

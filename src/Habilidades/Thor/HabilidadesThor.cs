@@ -212,8 +212,8 @@ namespace JuramentoDioses.Habilidades.Thor
                 yield return new WaitForSeconds(0.08f);
                 if (enemigo == null || enemigo.IsDead() || jugador == null) continue;
                 // Direction is measured from the end of the charge, not from the previous target.
-                Vector3 desdeEnemigo = enemigo.transform.position - posicion;
-                Combate.GolpeRayo(jugador, enemigo, danioSalto, desdeEnemigo, 10f);
+                Vector3 haciaEnemigo = enemigo.transform.position - posicion;
+                Combate.GolpeRayo(jugador, enemigo, danioSalto, haciaEnemigo, 10f);
                 EstadosJuramento.Aplicar(enemigo, EstadosJuramento.Electrificado);
                 EfectosRed.Reproducir("fx_lightningstaffprojectile_hit", enemigo.GetCenterPoint());
                 EfectosRed.Reproducir("fx_chainlightning_hit", enemigo.GetCenterPoint());
@@ -298,9 +298,9 @@ namespace JuramentoDioses.Habilidades.Thor
                 {
                     // Decorative bolts land within 80% of the radius, snapped to ground height.
                     Vector2 d = Random.insideUnitCircle * radio * 0.8f;
-                    Vector3 pd = origen + new Vector3(d.x, 0f, d.y);
-                    pd.y = Combate.AlturaSuelo(pd, origen.y);
-                    Rayo(pd);
+                    Vector3 puntoDecorativo = origen + new Vector3(d.x, 0f, d.y);
+                    puntoDecorativo.y = Combate.AlturaSuelo(puntoDecorativo, origen.y);
+                    Rayo(puntoDecorativo);
                 }
 
                 // Tormenta lejana al horizonte: cae, aunque no haya enemigos delante.
