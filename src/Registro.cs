@@ -34,7 +34,7 @@ namespace JuramentoDioses
             {
                 // Written at Info level with a prefix, so it shows without changing BepInEx log
                 // levels.
-                Logger.LogInfo("[Depuración]" + " " + msg);
+                Logger.LogInfo("[Depuración] " + msg);
             }
         }
     }

@@ -37,7 +37,7 @@ namespace JuramentoDioses.Comandos
             // facing direction.
             Vector3 pos = jugador.transform.position + frente * distancia;
             // Rotated to face back toward the player. The 6 s lifetime matches the help text.
-            EfectosRed.Reproducir(args[0], pos, Quaternion.LookRotation(-frente), escala, 6f);
+            EfectosRed.Reproducir(args[0], pos, Quaternion.LookRotation(-frente), escala, EfectosRed.VidaPorDefecto);
             Consola.Escribir($"Efecto '{args[0]}' creado a {distancia:0.#} m (escala {escala:0.#}).");
         }
     }
@@ -120,7 +120,7 @@ namespace JuramentoDioses.Comandos
             // slash is always 100.
             if (args.Length > 0 && float.TryParse(args[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v))
                 JuramentoDioses.Habilidades.FavorDivino.Establecer(jugador, v);
-            Consola.Escribir($"Favor divino: {JuramentoDioses.Habilidades.FavorDivino.Obtener(jugador):0}/{100f:0}");
+            Consola.Escribir($"Favor divino: {JuramentoDioses.Habilidades.FavorDivino.Obtener(jugador):0}/{JuramentoDioses.Habilidades.FavorDivino.Maximo:0}");
         }
     }
 

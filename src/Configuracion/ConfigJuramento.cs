@@ -295,7 +295,7 @@ namespace JuramentoDioses.Configuracion
             FavorPorMuerte = Servidor(config, "4 - Favor divino", "PorMuerte", 5f, "Favor por rematar a un enemigo.", positivo);
             FavorPorApoyo = Servidor(config, "4 - Favor divino", "PorApoyo", 5f,
                 "Favor ganado por cada aliado curado o protegido (Freyja).",
-                new AcceptableValueRange<float>(0f, 100f));
+                positivo);
             // Range 0 to 600 s. Per its description, 0 leaves the full favor bar as the only gate.
             CooldownDefinitivas = Servidor(config, "4 - Favor divino", "CooldownDefinitivas", 0f,
                 "Segundos de espera extra de las definitivas (C). 0 = sin espera: basta con tener el favor lleno.",

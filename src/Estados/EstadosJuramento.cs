@@ -121,7 +121,7 @@ namespace JuramentoDioses.Estados
             if (estado == Egida) return "vfx_StaffShield";
             if (estado == Bendicion) return "fx_shaman_protect";
             if (estado == Mojado) return "vfx_Wet";
-            if (estado == Marcado && CatalogoEfectos.TienePropio("JD_RunaMarcado")) return "JD_RunaMarcado";
+            if (estado == Marcado && CatalogoEfectos.TienePropio(Habilidades.Odin.ProyectilRunico.PrefabMarca)) return Habilidades.Odin.ProyectilRunico.PrefabMarca;
             return null;
         }
 
@@ -298,8 +298,7 @@ namespace JuramentoDioses.Estados
         {
             // Bosses and players keep animating; only the animation of other creatures is stopped.
             if (m_character == null || m_character.IsBoss() || m_character.IsPlayer()) return;
-            var animacion = Habilidades.Combate.Animacion(m_character);
-            animacion?.SetSpeed(activo ? 0f : 1f);
+            Habilidades.Combate.Animacion(m_character)?.SetSpeed(activo ? 0f : 1f);
         }
     }
 
@@ -356,7 +355,7 @@ namespace JuramentoDioses.Estados
             // Flashes at most every 0.8 s rather than every frame.
             _proximoDestello = Time.time + 0.8f;
             // Si el mod trae runa propia no destella sobre la cabeza: ya se muestra la runa.
-            if (CatalogoEfectos.TienePropio("JD_RunaMarcado")) return;
+            if (CatalogoEfectos.TienePropio(Habilidades.Odin.ProyectilRunico.PrefabMarca)) return;
             Vector3 sobreCabeza = m_character.GetTopPoint() + Vector3.up * 0.4f;
             EfectosRed.Reproducir("fx_DvergerMage_Mistile_die", sobreCabeza);
         }
@@ -431,7 +430,7 @@ namespace JuramentoDioses.Estados
                     bonusSombra.ResetTime();
                     bonusSombra.m_ttl = 3f;
                 }
-                EfectosRed.Reproducir("fx_blobtar_tarball_hit", m_character.transform.position, Quaternion.identity, 1.3f, 6f);
+                EfectosRed.Reproducir("fx_blobtar_tarball_hit", m_character.transform.position, Quaternion.identity, 1.3f, EfectosRed.VidaPorDefecto);
                 EfectosRed.Reproducir("sfx_ghost_attack", m_character.transform.position);
             }
             base.Stop();
@@ -455,7 +454,7 @@ namespace JuramentoDioses.Estados
             if (m_character == null || Time.time < _proximoHumo) return;
             // Smoke every 1.2 s.
             _proximoHumo = Time.time + 1.2f;
-            EfectosRed.Reproducir("fx_blobtar_tarball_hit", m_character.transform.position, Quaternion.identity, 0.6f, 6f);
+            EfectosRed.Reproducir("fx_blobtar_tarball_hit", m_character.transform.position, Quaternion.identity, 0.6f, EfectosRed.VidaPorDefecto);
         }
     }
     /// <summary>

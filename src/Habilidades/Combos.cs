@@ -114,7 +114,7 @@ namespace JuramentoDioses.Habilidades
 				origen.GetMaxHealth() * porcentaje);
 
 			Vector3 centro = origen.GetCenterPoint();
-			EfectosRed.Reproducir("fx_lightningstaffprojectile_hit", centro, Quaternion.identity, 1.5f, 6f);
+			EfectosRed.Reproducir("fx_lightningstaffprojectile_hit", centro, Quaternion.identity, 1.5f, EfectosRed.VidaPorDefecto);
 			EfectosRed.Reproducir("fx_WaterImpact_Big", origen.transform.position);
 			EfectosRed.Reproducir("sfx_staffthunderblood_thunder", centro);
 
@@ -157,7 +157,7 @@ namespace JuramentoDioses.Habilidades
 				origen.GetMaxHealth() * porcentaje);
 
 			Vector3 centro = origen.GetCenterPoint();
-			EfectosRed.Reproducir("vfx_BombBlob_explode_frost", centro, Quaternion.identity, 1.5f, 6f);
+			EfectosRed.Reproducir("vfx_BombBlob_explode_frost", centro, Quaternion.identity, 1.5f, EfectosRed.VidaPorDefecto);
 			EfectosRed.Reproducir("fx_JotunWitch_LightningBolt_Explosion", centro);
 			EfectosRed.Reproducir("sfx_dragon_coldball_explode", centro);
 			EfectosRed.Reproducir("sfx_staffthunderblood_thunder", centro);
@@ -224,7 +224,7 @@ namespace JuramentoDioses.Habilidades
 				}
 			}
 
-			EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", centro, Quaternion.identity, 1.5f, 6f);
+			EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", centro, Quaternion.identity, 1.5f, EfectosRed.VidaPorDefecto);
 			Camara.Temblor(centro, 0.8f, 20f);
 		}
 	}

@@ -54,11 +54,11 @@ namespace JuramentoDioses.Habilidades
 				};
 				// Blocking other inputs keeps these keys from also firing the game actions bound
 				// to them.
-				InputManager.Instance.AddButton("juramentodioses.valheim", _botones[i]);
+				InputManager.Instance.AddButton(Plugin.PluginGUID, _botones[i]);
 			}
 
 			// La tecla del Libro no bloquea otras entradas y sigue activa con interfaces propias abiertas.
-			InputManager.Instance.AddButton("juramentodioses.valheim", new ButtonConfig
+			InputManager.Instance.AddButton(Plugin.PluginGUID, new ButtonConfig
 			{
 				Name = BotonLibro,
 				Config = ConfigJuramento.TeclaLibro,

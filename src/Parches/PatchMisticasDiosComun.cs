@@ -96,7 +96,7 @@ namespace JuramentoDioses.Parches
                 {
                     // The threshold uses the bonus after boss scaling, so this needs a total
                     // multiplier of at least ×3.
-                    EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", __instance.GetCenterPoint(), Quaternion.identity, 1.2f, 6f);
+                    EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", __instance.GetCenterPoint(), Quaternion.identity, 1.2f, EfectosRed.VidaPorDefecto);
                     Efectos.Camara.Temblor(__instance.GetCenterPoint(), 1.2f, 20f);
                 }
                 Registro.Depurar($"Golpe Sombrío ×{1f + bonus:0.##} → {hit.GetTotalDamage():0} de daño");
@@ -107,7 +107,7 @@ namespace JuramentoDioses.Parches
                 EstadosJuramento.Quitar(atacante, EstadosJuramento.GolpeSombrio);
 
                 // Efectos visuales del tajo de la sombra.
-                EfectosRed.Reproducir("fx_BonemawSerpent_Spit_Hit", __instance.GetCenterPoint(), Quaternion.identity, 1.5f, 6f);
+                EfectosRed.Reproducir("fx_BonemawSerpent_Spit_Hit", __instance.GetCenterPoint(), Quaternion.identity, 1.5f, EfectosRed.VidaPorDefecto);
                 EfectosRed.Reproducir("fx_DvergerMage_Mistile_die", __instance.GetCenterPoint());
             }
 

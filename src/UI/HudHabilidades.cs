@@ -65,7 +65,7 @@ namespace JuramentoDioses.UI
             float anchoBloque = 3 * TamRanura + 2 * Separacion;
             // Half of TamClase (26) plus a 12-unit gap to the left of the slot block. With
             // anchoBloque = 3*64 + 2*8 = 208, this gives 30 - 104 - 12 - 26 = -104.
-            float xClase = centroRanuras - anchoBloque / 2f - 12f - 26f;
+            float xClase = centroRanuras - anchoBloque / 2f - 12f - TamClase / 2f;
 
             // Icono de la clase a la izquierda del bloque de ranuras (fondo negro detrás).
             CrearImagen(cont, "FondoClase", new Vector2(xClase, 50f), new Vector2(TamClase + 6f, TamClase + 6f),
@@ -102,7 +102,7 @@ namespace JuramentoDioses.UI
 
             // barra de Favor divino
             // estrecha, desde el icono de clase hasta el final de las ranuras, y justo debajo
-            float inicioFavor = xClase - 26f - 3f; 
+            float inicioFavor = xClase - TamClase / 2f - 3f; 
             // The bar runs from the left edge of the class backing (3 units wider) to the right
             // edge of the last slot plus 3. That is -133 to 30 + 72 + 32 + 3 = 137, so it is 270
             // wide and centred at x = 2.
@@ -174,11 +174,11 @@ namespace JuramentoDioses.UI
             }
 
             float favor = FavorDivino.Obtener(p);
-            float frac = favor / 100f;
+            float frac = favor / FavorDivino.Maximo;
             // 0.999 rather than 1 counts a full bar as ready even if the fraction falls just short
-            // through float rounding. The bar treats 100 as the maximum.
+            // through float rounding.
             _favorTexto.text = frac >= 0.999f ? Idioma.T("Favor divino ¡listo!", "Divine Favor ready!")
-                : string.Format("{0} / {1:0}", Mathf.FloorToInt(favor), 100f);
+                : string.Format("{0} / {1:0}", Mathf.FloorToInt(favor), FavorDivino.Maximo);
             _favorRelleno.fillAmount = frac;
             // (sin + 1) * 0.25 stays between 0 and 0.5, so at most the colour reaches halfway to
             // white. At 6 rad/s one pulse takes about 1.05 s.

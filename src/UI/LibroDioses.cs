@@ -76,7 +76,7 @@ namespace JuramentoDioses.UI
             // Reacts to either the registered button or the configured key. The 0.2 s gap stops a
             // single press from toggling the book twice when both fire or when presses land too
             // close together.
-            if ((ZInput.GetButtonDown("JD_LibroDioses") || ZInput.GetKeyDown(JuramentoDioses.Configuracion.ConfigJuramento.TeclaLibro.Value))
+            if ((ZInput.GetButtonDown(GestorHabilidades.BotonLibro) || ZInput.GetKeyDown(JuramentoDioses.Configuracion.ConfigJuramento.TeclaLibro.Value))
                 && Time.time - _ultimaPulsacion > 0.2f)
             {
                 _ultimaPulsacion = Time.time;

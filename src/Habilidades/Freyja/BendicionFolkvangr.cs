@@ -38,7 +38,7 @@ namespace JuramentoDioses.Habilidades.Freyja
         {
             Vector3 centro = jugador.transform.position;
             EfectosRed.Reproducir("fx_GP_Activation", centro);
-            EfectosRed.Reproducir("fx_DvergerMage_Support_start", centro, Quaternion.identity, 2.0f, 6f);
+            EfectosRed.Reproducir("fx_DvergerMage_Support_start", centro, Quaternion.identity, 2.0f, EfectosRed.VidaPorDefecto);
             EfectosRed.Reproducir("sfx_fallenvalkyrie_wingflap", centro);
             EfectosRed.Reproducir("sfx_dverger_heal_finish", centro);
             Efectos.Camara.Temblor(centro, 0.8f, 30f);
@@ -49,7 +49,7 @@ namespace JuramentoDioses.Habilidades.Freyja
                 EstadosJuramento.Aplicar(aliado, EstadosJuramento.Bendicion);
                 EfectosRed.Reproducir("fx_DvergerMage_Support_hit", aliado.GetCenterPoint());
             }
-            EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", centro + Vector3.up, Quaternion.identity, 2.5f, 6f);
+            EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", centro + Vector3.up, Quaternion.identity, 2.5f, EfectosRed.VidaPorDefecto);
 
             float danio = Combate.DanioArma(jugador) * ConfigJuramento.BendicionNovaDanio.Value *
                 Combate.MultiplicadorHabilidad(jugador);

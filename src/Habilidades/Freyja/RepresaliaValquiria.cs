@@ -25,7 +25,7 @@ namespace JuramentoDioses.Habilidades.Freyja
             _proxima = Time.time + ConfigJuramento.RepresaliaEnfriamiento.Value;
 
             Vector3 punto = jugador.GetCenterPoint();
-            EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", punto, Quaternion.identity, 0.8f, 6f);
+            EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", punto, Quaternion.identity, 0.8f, EfectosRed.VidaPorDefecto);
             EfectosRed.Reproducir("sfx_metal_shield_blocked_overlay", punto);
             Camara.Temblor(punto, 0.4f, 20f);
 

@@ -54,8 +54,8 @@ namespace JuramentoDioses.Habilidades.Loki
         /// <summary>Sombras y humo del propio Loki para cubrir el momento del corte.</summary>
         internal static void Humo(Vector3 punto, float escala = 1f)
         {
-            Efectos.EfectosRed.Reproducir("fx_blobtar_tarball_hit", punto, Quaternion.identity, escala, 6f);
-            Efectos.EfectosRed.Reproducir("fx_DvergerMage_Mistile_die", punto + Vector3.up, Quaternion.identity, escala, 6f);
+            Efectos.EfectosRed.Reproducir("fx_blobtar_tarball_hit", punto, Quaternion.identity, escala, Efectos.EfectosRed.VidaPorDefecto);
+            Efectos.EfectosRed.Reproducir("fx_DvergerMage_Mistile_die", punto + Vector3.up, Quaternion.identity, escala, Efectos.EfectosRed.VidaPorDefecto);
         }
 
         internal static void Mover(Player jugador, Vector3 destino, Vector3 mirar)
@@ -215,8 +215,8 @@ namespace JuramentoDioses.Habilidades.Loki
             yield return new WaitForSeconds(ConfigJuramento.SenueloRetardo.Value);
             // If the player is gone by then, the decoy does not explode.
             if (jugador == null) yield break;
-            Efectos.EfectosRed.Reproducir("fx_Bonemass_aoe_start", punto, Quaternion.identity, 1.5f, 6f);
-            Efectos.EfectosRed.Reproducir("fx_fallenvalkyrie_poisonbreath", punto + Vector3.up, Quaternion.LookRotation(Vector3.up), 1f, 6f);
+            Efectos.EfectosRed.Reproducir("fx_Bonemass_aoe_start", punto, Quaternion.identity, 1.5f, Efectos.EfectosRed.VidaPorDefecto);
+            Efectos.EfectosRed.Reproducir("fx_fallenvalkyrie_poisonbreath", punto + Vector3.up, Quaternion.LookRotation(Vector3.up), 1f, Efectos.EfectosRed.VidaPorDefecto);
             Efectos.EfectosRed.Reproducir("sfx_Poison_Start", punto);
             // Solo veneno, sin daño físico.
             float veneno = Combate.DanioArma(jugador) * ConfigJuramento.SenueloVeneno.Value;

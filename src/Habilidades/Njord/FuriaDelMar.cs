@@ -51,7 +51,7 @@ namespace JuramentoDioses.Habilidades.Njord
 
             Vector3 objetivo = PuntoObjetivo(jugador);
             // Tormenta sobre el remolino durante su vida.
-            Efectos.ClimaTemporal.Aplicar("ThunderStorm", objetivo, ConfigJuramento.FuriaMarRadio.Value * 4f,
+            Efectos.ClimaTemporal.Aplicar(Efectos.ClimaTemporal.Tormenta, objetivo, ConfigJuramento.FuriaMarRadio.Value * 4f,
                                           ConfigJuramento.FuriaMarDuracion.Value);
             Plugin.Instance.StartCoroutine(Remolino(jugador, objetivo));
         }
@@ -109,7 +109,7 @@ namespace JuramentoDioses.Habilidades.Njord
                             Efectos.EfectosRed.Reproducir(paso == 1 ? "fx_WaterImpact_Big" : "fx_float_hitwater", bache);
                     }
                 }
-                if (visual) Efectos.EfectosRed.Reproducir("vfx_WaterImpact_VikingShip", centro, Quaternion.identity, 1.5f, 6f);
+                if (visual) Efectos.EfectosRed.Reproducir("vfx_WaterImpact_VikingShip", centro, Quaternion.identity, 1.5f, Efectos.EfectosRed.VidaPorDefecto);
                 // pulso counts visual pulses, not damage ticks: sound on 0, 3, 6…, lightning on 2,
                 // 6, 10…, prefab bursts on odd pulses.
                 if (visual && pulso % 3 == 0) Efectos.EfectosRed.Reproducir("sfx_land_water", centro);
@@ -118,7 +118,7 @@ namespace JuramentoDioses.Habilidades.Njord
                 {
                     Vector2 suelto = Random.insideUnitCircle * radio * 0.7f;
                     Vector3 punto = centro + new Vector3(suelto.x, 0f, suelto.y);
-                    Efectos.EfectosRed.Reproducir("fx_lightningstaffprojectile_hit", punto, Quaternion.identity, 1.5f, 6f);
+                    Efectos.EfectosRed.Reproducir("fx_lightningstaffprojectile_hit", punto, Quaternion.identity, 1.5f, Efectos.EfectosRed.VidaPorDefecto);
                     Efectos.EfectosRed.Reproducir("sfx_staffthunderblood_thunder", punto);
                 }
                 if (visual && remolinoPropio && pulso % 2 == 1)

@@ -107,7 +107,7 @@ namespace JuramentoDioses.Habilidades.Njord
                 for (int i = 0; i < 4; i++)
                 {
                     EfectosRed.Reproducir("fx_WaterImpact_Big", punto + Vector3.up * (i * 1.4f), Quaternion.identity,
-                        1.4f - i * 0.2f, 6f);
+                        1.4f - i * 0.2f, EfectosRed.VidaPorDefecto);
                 }
             }
             Salpicadura(punto, 1.6f);

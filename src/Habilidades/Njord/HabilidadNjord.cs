@@ -43,7 +43,7 @@ namespace JuramentoDioses.Habilidades.Njord
         /// <summary>Salpicadura: salta un estallido de agua de Valheim en el punto. Lo habitual de Njord.</summary>
         internal static void Salpicadura(Vector3 punto, float escala = 1f)
         {
-            EfectosRed.Reproducir("fx_WaterImpact_Big", punto, Quaternion.identity, escala, 6f);
+            EfectosRed.Reproducir("fx_WaterImpact_Big", punto, Quaternion.identity, escala, EfectosRed.VidaPorDefecto);
         }
 
         /// <summary>¿El efecto propio está importado y activo en la config? Cada habilidad decide su alternativa.</summary>
@@ -60,11 +60,11 @@ namespace JuramentoDioses.Habilidades.Njord
         /// </summary>
         internal static void Estallido(Vector3 punto, float escala, float vida = 1.1f)
         {
-            if (Propio("JD_GeiserNjord"))
+            if (Propio(GeiserDeMarea.PrefabGeiser))
             {
                 // A random turn around the vertical axis keeps repeated geysers from looking
                 // identical.
-                EfectosRed.Reproducir("JD_GeiserNjord", punto, Quaternion.Euler(0f, Random.Range(0f, 360f), 0f),
+                EfectosRed.Reproducir(GeiserDeMarea.PrefabGeiser, punto, Quaternion.Euler(0f, Random.Range(0f, 360f), 0f),
                     escala, vida);
             }
             // The splash grows with the scale. For example, scale 2 gives 1.2 + 0.8 = 2.0.

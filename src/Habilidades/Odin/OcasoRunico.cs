@@ -83,14 +83,14 @@ namespace JuramentoDioses.Habilidades.Odin
             }
             // The scale grows with the radius but never drops below 1. For example, radius 15
             // gives 3 and radius 4 gives 1.
-            EfectosRed.Reproducir("fx_DvergerMage_Nova_ring", centro, Quaternion.identity, Mathf.Max(1f, radio / 5f), 6f);
+            EfectosRed.Reproducir("fx_DvergerMage_Nova_ring", centro, Quaternion.identity, Mathf.Max(1f, radio / 5f), EfectosRed.VidaPorDefecto);
 
             float finAviso = inicio + aviso;
             // If the player is gone, the loop stops early and the cage is never opened.
             while (Time.time < finAviso && jugador != null)
             {
                 Circulo(centro, radio * 0.25f, "fx_DvergerMage_Mistile_die", 5);
-                EfectosRed.Reproducir("fx_summon_spirit_spawn", centro, Quaternion.identity, 2f, 6f);
+                EfectosRed.Reproducir("fx_summon_spirit_spawn", centro, Quaternion.identity, 2f, EfectosRed.VidaPorDefecto);
                 yield return new WaitForSeconds(0.4f);
             }
             if (jugador == null)
@@ -121,8 +121,8 @@ namespace JuramentoDioses.Habilidades.Odin
                 Circulo(centro, radio * Random.Range(0.3f, 0.8f), "fx_DvergerMage_Mistile_die", grande ? 8 : 4);
                 if (grande)
                 {
-                    EfectosRed.Reproducir("fx_DvergerMage_Nova_ring", centro, Quaternion.identity, Mathf.Max(1f, radio / 3.5f), 6f);
-                    EfectosRed.Reproducir("vfx_ghost_death", centro, Quaternion.identity, 2f, 6f);
+                    EfectosRed.Reproducir("fx_DvergerMage_Nova_ring", centro, Quaternion.identity, Mathf.Max(1f, radio / 3.5f), EfectosRed.VidaPorDefecto);
+                    EfectosRed.Reproducir("vfx_ghost_death", centro, Quaternion.identity, 2f, EfectosRed.VidaPorDefecto);
                     EfectosRed.Reproducir("sfx_stafforbofahri_explosion", centro);
                     Camara.Temblor(centro, 0.8f, 35f);
                 }
@@ -150,9 +150,9 @@ namespace JuramentoDioses.Habilidades.Odin
             // La explosión final: se abre la jaula y un último golpe fuerte con empujón y derribo.
             JaulaRunica.Cerrar(centro);
             // El estallido final apila varios efectos — todos del catálogo, sin nada propio — para que se note.
-            EfectosRed.Reproducir("fx_DvergerMage_Nova_ring", centro, Quaternion.identity, Mathf.Max(1f, radio / 2.5f), 6f);
-            EfectosRed.Reproducir("fx_lightningstaffprojectile_hit", centro, Quaternion.identity, 4f, 6f);
-            EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", centro, Quaternion.identity, 3f, 6f);
+            EfectosRed.Reproducir("fx_DvergerMage_Nova_ring", centro, Quaternion.identity, Mathf.Max(1f, radio / 2.5f), EfectosRed.VidaPorDefecto);
+            EfectosRed.Reproducir("fx_lightningstaffprojectile_hit", centro, Quaternion.identity, 4f, EfectosRed.VidaPorDefecto);
+            EfectosRed.Reproducir("fx_FallenValkyrie_projectile_explosion", centro, Quaternion.identity, 3f, EfectosRed.VidaPorDefecto);
             EfectosRed.Reproducir("sfx_stafforbofahri_explosion", centro);
             EfectosRed.Reproducir("sfx_staffthunderblood_thunder", centro);
             Circulo(centro, radio, "fx_DvergerMage_MistileSpawn", 12);

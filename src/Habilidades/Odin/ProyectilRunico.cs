@@ -93,8 +93,8 @@ namespace JuramentoDioses.Habilidades.Odin
         internal static float DistanciaImpacto(Vector3 origen, Vector3 dir, float alcance, float radio)
         {
             var camino = CaminoAereo(origen, dir, alcance);
-            // The 0.5 must match the path step. For example, 41 points give 20 m.
-            float llegada = (camino.Count - 1) * 0.5f;   // hasta donde llega por el aire (puede saltarse un obstáculo)
+            // For example, 41 points give 20 m.
+            float llegada = (camino.Count - 1) * PasoCamino;   // hasta donde llega por el aire (puede saltarse un obstáculo)
             foreach (var e in Objetivos.EnemigosEnRadio(origen + dir * (alcance * 0.5f), alcance * 0.5f + 2f))
             {
                 Vector3 a = e.GetCenterPoint() - origen;
@@ -121,7 +121,7 @@ namespace JuramentoDioses.Habilidades.Odin
             var camino = CaminoAereo(origen, dir, distancia);
             // The requested distance is only an upper bound; the line stops where the aerial path
             // ends.
-            distancia = (camino.Count - 1) * 0.5f;   // la línea de párrafos llega hasta donde alcanza por el aire
+            distancia = (camino.Count - 1) * PasoCamino;   // la línea de tramos llega hasta donde alcanza por el aire
             // Each enemy is hit at most once per line.
             var golpeados = new HashSet<Character>();
             float recorrido = 0f;
@@ -155,20 +155,19 @@ namespace JuramentoDioses.Habilidades.Odin
             EfectosRed.Reproducir("fx_DvergerMage_Mistile_die", camino[camino.Count - 1]);
         }
 
-        // El camino aéreo de la runa: párrafos de 0.5 m por el aire; salta los obstáculos bajos (los esquiva
+        // El camino aéreo de la runa: tramos de 0.5 m por el aire; salta los obstáculos bajos (los esquiva
         // por encima) y para en las altas. Devuelve los puntos de la línea recta hasta donde llegue.
         internal static List<Vector3> CaminoAereo(Vector3 origen, Vector3 dir, float distancia)
         {
-            const float paso = 0.5f;
             var camino = new List<Vector3> { origen };
             Vector3 seguro = origen;
             // The 0.001 absorbs float drift so the step landing exactly on distancia is kept. For
             // example, 20 m gives at most 40 steps.
-            for (float d = paso; d <= distancia + 0.001f; d += paso)
+            for (float d = PasoCamino; d <= distancia + 0.001f; d += PasoCamino)
             {
                 // Each step starts from the last accepted point, so height gained over a low
                 // obstacle carries forward.
-                Vector3 punto = seguro + dir * paso;
+                Vector3 punto = seguro + dir * PasoCamino;
                 float suelo = Combate.AlturaSuelo(punto, punto.y + 1.5f);
                 if (punto.y < suelo + AlturaSobreSuelo)
                 {
@@ -178,14 +177,14 @@ namespace JuramentoDioses.Habilidades.Odin
                     punto.y = suelo + AlturaSobreSuelo;                   // salta: esquiva por encima
                 }
                 // Any ground-mask geometry between two consecutive points ends the path there.
-                if (Physics.Linecast(seguro, punto, Combate.MascaraSuelo)) break; // bloqueo entre párrafos
+                if (Physics.Linecast(seguro, punto, Combate.MascaraSuelo)) break; // bloqueo entre tramos
                 camino.Add(punto);
                 seguro = punto;
             }
             return camino;
         }
 
-        private const float PasoCamino = 0.5f;        // longitud de cada párrafo aéreo
+        private const float PasoCamino = 0.5f;        // longitud de cada tramo aéreo
         private const float AlturaSobreSuelo = 0.9f;  // la runa flota a esta altura sobre el terreno
     }
 }

@@ -95,7 +95,7 @@ namespace JuramentoDioses.Habilidades.Skadi
             var estela = CatalogoEfectos.Prefab("vfx_FrostOrbs");
             if (estela != null)
                 Object.Destroy(Object.Instantiate(estela, proyectil.transform.position, Quaternion.identity, proyectil.transform), 4f);
-            EfectosRed.Reproducir("fx_iceshard_launch", origen, Quaternion.LookRotation(mira), 1f, 6f);
+            EfectosRed.Reproducir("fx_iceshard_launch", origen, Quaternion.LookRotation(mira), 1f, EfectosRed.VidaPorDefecto);
             EfectosRed.Reproducir("sfx_dverger_ice_projectile_start", origen);
         }
 

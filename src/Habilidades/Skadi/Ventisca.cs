@@ -40,13 +40,13 @@ namespace JuramentoDioses.Habilidades.Skadi
         {
             Vector3 centro = jugador.transform.position;
             // Anillo de nova + nova de escarcha + sonidos de frío
-            EfectosRed.Reproducir("fx_DvergerMage_Nova_ring", centro, Quaternion.identity, 2f, 6f);
-            EfectosRed.Reproducir("fx_fenring_icenova", centro, Quaternion.identity, 1.5f, 6f);
+            EfectosRed.Reproducir("fx_DvergerMage_Nova_ring", centro, Quaternion.identity, 2f, EfectosRed.VidaPorDefecto);
+            EfectosRed.Reproducir("fx_fenring_icenova", centro, Quaternion.identity, 1.5f, EfectosRed.VidaPorDefecto);
             EfectosRed.Reproducir("sfx_dragon_coldbreath_start", centro);
             EfectosRed.Reproducir("sfx_frozenking_chainflurry_coldvortex", centro);
             Camara.Temblor(centro, 1.5f, 30f);
             // Clima temporal nevado
-            ClimaTemporal.Aplicar("SnowStorm", centro, ConfigJuramento.VentiscaRadio.Value * 4f, ConfigJuramento.VentiscaDuracion.Value);
+            ClimaTemporal.Aplicar(ClimaTemporal.Nevada, centro, ConfigJuramento.VentiscaRadio.Value * 4f, ConfigJuramento.VentiscaDuracion.Value);
             // The storm's center is fixed at the cast position.
             Plugin.Instance.StartCoroutine(Tormenta(jugador, centro));
         }

@@ -54,7 +54,7 @@ namespace JuramentoDioses.Habilidades.Thor
             jugador.SetLookDir(mirada);
             Combate.AnimacionAtaqueSecundario(jugador);
 
-            EfectosRed.Reproducir("fx_eikthyr_forwardshockwave", origen + mirada * 0.5f, Quaternion.LookRotation(mirada), 1f, 6f);
+            EfectosRed.Reproducir("fx_eikthyr_forwardshockwave", origen + mirada * 0.5f, Quaternion.LookRotation(mirada), 1f, EfectosRed.VidaPorDefecto);
             EfectosRed.Reproducir("fx_eikthyr_stomp", origen + mirada * 1.2f);
             EfectosRed.Reproducir("sfx_staffthunderblood_thunder", origen);
             Camara.Temblor(origen, 1.2f, 20f);
@@ -260,7 +260,7 @@ namespace JuramentoDioses.Habilidades.Thor
             EfectosRed.Reproducir("sfx_staffthunderblood_thunder", jugador.transform.position);
             Camara.Temblor(jugador.transform.position, 2f, 30f);
             // The weather area is four times the strike radius, so 10 m gives 40 m.
-            ClimaTemporal.Aplicar("ThunderStorm", jugador.transform.position, ConfigJuramento.IraRadio.Value * 4f, ConfigJuramento.IraDuracion.Value);
+            ClimaTemporal.Aplicar(ClimaTemporal.Tormenta, jugador.transform.position, ConfigJuramento.IraRadio.Value * 4f, ConfigJuramento.IraDuracion.Value);
             Plugin.Instance.StartCoroutine(Tormenta(jugador));
         }
 
