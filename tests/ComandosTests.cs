@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// <summary>Jobs 2–11: the console commands, typed into the example.</summary>
+    /// <summary>The console commands, typed into the example.</summary>
     public class ComandosTests
     {
         private static Player Nuevo(bool trucos)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 1's config: each case binds the mod's entries to its own file, then puts them back on the world's.</summary>
+    /// <summary>The mod's config: each case binds the mod's entries to its own file, then puts them back on the world's.</summary>
     public class ConfigTests
     {
         private static string Cargar(string texto, Action<string> comprobar)

@@ -1,4 +1,4 @@
-// Jobs 17–20: the Surtr, Odin, Loki and Njord abilities, pressed as keys in the example's world.
+// The Surtr, Odin, Loki and Njord abilities, pressed as keys in the example's world.
 using System;
 using System.Linq;
 using JuramentoDioses.Configuracion;

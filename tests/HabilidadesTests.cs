@@ -1,4 +1,4 @@
-// Jobs 13-16: abilities used from the keys Z, X and C in the example, their gates, and the Thor,
+// Abilities used from the keys Z, X and C in the example, their gates, and the Thor,
 // Skadi and Freyja abilities with their results on the creatures and players of the world.
 using System.Linq;
 using JuramentoDioses.Estados;

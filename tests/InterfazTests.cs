@@ -1,4 +1,4 @@
-// Jobs 26-28: the abilities HUD, the Book of the Gods and the language, read from the example's
+// The abilities HUD, the Book of the Gods and the language, read from the example's
 // `screen` and `status` lines.
 using JuramentoDioses;
 using JuramentoDioses.Configuracion;
@@ -12,7 +12,7 @@ namespace Tests
     {
         private static int Veces(string texto, string parte) => texto.Split(parte).Length - 1;
 
-        // ---- Job 26: the abilities HUD ----
+        // ---- The abilities HUD ----
 
         [Fact]
         public void ElHudMuestraRanurasTeclasEnfriamientoYFavorSoloConJuramento()
@@ -37,7 +37,7 @@ namespace Tests
             Assert.DoesNotContain("[text]", Correr("screen"));
         }
 
-        // ---- Job 27: the Book of the Gods ----
+        // ---- The Book of the Gods ----
 
         [Fact]
         public void ElLibroAbreConLCambiaDePestanaYCierraConEscape()
@@ -77,7 +77,7 @@ namespace Tests
             Assert.Contains("Valkyrie's Retaliation", Correr("screen"));
         }
 
-        // ---- Job 28: the language ----
+        // ---- The language ----
 
         [Fact]
         public void LosTextosSiguenLaOpcionIdiomaOElIdiomaDelJuego()

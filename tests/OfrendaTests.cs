@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests
 {
-    /// <summary>Job 12: swearing an oath at a boss altar.</summary>
+    /// <summary>Swearing an oath at a boss altar.</summary>
     public class OfrendaTests
     {
         [Fact]

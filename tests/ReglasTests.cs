@@ -1,4 +1,4 @@
-// Jobs 21-25: Divine Favor, Devotion, the element combos, what the states do, and no damage
+// Divine Favor, Devotion, the element combos, what the states do, and no damage
 // between players, through lines typed into the example host and the world they leave.
 using System.Linq;
 using BepInEx.Configuration;
@@ -31,7 +31,7 @@ namespace Tests
             return antes - c.GetHealth();
         }
 
-        // ---- Job 21: Divine Favor ----
+        // ---- Divine Favor ----
 
         [Fact]
         public void FavorSubeAlGolpearBloquearRematarYUsarHabilidadesYSeVaciaAlMorir()
@@ -94,7 +94,7 @@ namespace Tests
             Assert.Equal(0f, Favor);
         }
 
-        // ---- Job 22: Devotion ----
+        // ---- Devotion ----
 
         [Fact]
         public void DevocionSubeConCadaUsoYEscalaElDanioDeLasHabilidades()
@@ -112,7 +112,7 @@ namespace Tests
             Assert.Equal(nivel + 4f, Devocion.Nivel(j), 3);
         }
 
-        // ---- Job 23: element combos ----
+        // ---- Element combos ----
 
         [Fact]
         public void ElectrificadoYCongeladoEstallanEnArea()
@@ -159,7 +159,7 @@ namespace Tests
             Assert.True(Tiene(jefe, EstadosJuramento.Mojado) && !Tiene(jefe, EstadosJuramento.Congelado));
         }
 
-        // ---- Job 24: what the states do ----
+        // ---- What the states do ----
 
         [Fact]
         public void ConfundidoYOcultoHacenPerderElObjetivoSalvoAlJefe()
@@ -253,7 +253,7 @@ namespace Tests
             Assert.Equal(80f, j.GetHealth());
         }
 
-        // ---- Job 25: no damage between players ----
+        // ---- No damage between players ----
 
         [Fact]
         public void ElGolpeDeUnAliadoConElPvpApagadoNoHaceNada()

@@ -96,7 +96,7 @@ namespace JuramentoDioses.Efectos
         }
 
 
-        // ------------------------------------------------------------ las copias del avisador
+        // ------------------------------------------------------------ las copias de Loki
 
         public static void Copias(Player loki, List<Vector3> posiciones, float vida, bool estallan)
         {
