@@ -93,7 +93,7 @@ namespace JuramentoDioses.Habilidades.Odin
         internal static float DistanciaImpacto(Vector3 origen, Vector3 dir, float alcance, float radio)
         {
             var camino = CaminoAereo(origen, dir, alcance);
-            // For example, 41 points give 20 m.
+            // For example, 41 points PasoCamino apart give 20 m.
             float llegada = (camino.Count - 1) * PasoCamino;   // hasta donde llega por el aire (puede saltarse un obstáculo)
             foreach (var e in Objetivos.EnemigosEnRadio(origen + dir * (alcance * 0.5f), alcance * 0.5f + 2f))
             {
